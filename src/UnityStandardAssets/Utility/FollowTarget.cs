@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace UnityStandardAssets.Utility
+{
+    public class FollowTarget : MonoBehaviour
+    {
+        public Transform target;
+        public Vector3 offset = new Vector3(0f, 7.5f, 0f);
+
+        private void LateUpdate()
+        {
+            transform.position = Vector3.Slerp(transform.position, target.TransformPoint(offset), Time.deltaTime * 3);
+            transform.rotation = Quaternion.Slerp(transform.rotation, target.rotation, Time.deltaTime * 3);
+        }
+    }
+}
