@@ -93,6 +93,13 @@ public class GameManager : MonoBehaviour
     {
         return ((float)instance.donePatients / instance.totalPatients);
     }
+    public static void RandomPosition(out Vector3 position, out Quaternion rotation)
+    {
+        Transform window = instance.Windows[Random.Range(0, instance.Windows.Length)].transform;
+
+        position = window.position;
+        rotation = window.rotation;
+    }
 
     /// <summary>
     /// Menu Options Below -- (these could already be done better)
