@@ -16,8 +16,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public static bool operator ==(Object a, Object b) => a || b ? ReferenceEquals(a, b) : true;
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override bool Equals(object o) => ReferenceEquals(this, o);
-        public override int GetHashCode() => base.GetHashCode();
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null)
         {
@@ -88,13 +86,8 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t; t = t.parent)
-                if (t.gameObject.GetComponent<T>() != null)
-                    return t.gameObject.GetComponent<T>();
-            return default;
-        }
+        public T GetComponentInParent<T>() =>
+            GetComponent<T>() != null || !transform.parent ? GetComponent<T>() : transform.parent.gameObject.GetComponentInParent<T>();
 
         public T[] GetComponentsInChildren<T>() =>
             components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
@@ -255,7 +248,9 @@ namespace UnityEngine
             Triggers();
             Each("Update");
             foreach (Coroutine c in routines.ToList())
-                if (routines.Contains(c) && c.frame < Time.frameCount && Time.time >= c.wake)
+                if (!c.owner.gameObject.activeInHierarchy)
+                    routines.Remove(c);
+                else if (routines.Contains(c) && c.frame < Time.frameCount && Time.time >= c.wake)
                     Resume(c);
             Live<AI.NavMeshAgent>().ForEach(a => a.Move());
             Live<Animator>().ForEach(a => a.Play());

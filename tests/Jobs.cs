@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class Jobs
@@ -36,7 +35,8 @@ public class Jobs
 
     static Transform Bird => GameObject.Find("Seagull").transform;
     static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
-    static string[] Infect(int from, int to) => Enumerable.Range(from, to - from + 1).Select(i => "send Patient" + i + " SetIsInfected").ToArray();
+    string Infect(int from, int to, params string[] then) =>
+        Run(Enumerable.Range(from, to - from + 1).Select(i => "send Patient" + i + " SetIsInfected").Concat(then).ToArray());
     AudioSource Source(string clip) => played.Last(s => s.clip.name == clip);
 
     [Fact]
