@@ -59,4 +59,109 @@ public class Jobs
         Assert.True(Source("Music/Idle").loop);
         Assert.False(SoundManager.instance.GetComponent<AudioSource>().isPlaying);
     }
+
+    [Fact]
+    public void J3_SeagullSettlesAboveTheFloorTurnsAndTiltsItsCamera()
+    {
+        Run("wait 3");
+        Assert.InRange(Bird.position.y, 1.09f, 1.12f);
+        float z = Bird.position.z;
+
+        Run("axis Vertical 1", "wait 1");
+        Assert.InRange(Bird.position.z - z, 3.45f, 3.55f);
+        Assert.Equal(0, Bird.GetChild(1).localEulerAngles.x, 1);
+        Assert.InRange(Vector3.Distance(Get<Transform>("MainCamera").position, Bird.TransformPoint(new Vector3(0, 7.5f, 0))), 0, 2);
+
+        Run("axis Vertical -1", "axis Horizontal 1", "wait 0.3");
+        Assert.Equal(90, Bird.eulerAngles.y, 1);
+        Run("axis Horizontal 0", "wait 1");
+        Assert.Equal(45, Bird.GetChild(1).localEulerAngles.x, 1);
+    }
+
+    [Fact]
+    public void J4_PatientBelowIsAimedUntilTheSeagullMovesOn()
+    {
+        Run("wait 1.7");
+        Assert.Equal(0, Get<cakeslice.Outline>("Patient1").color);
+
+        Run("wait 0.6");
+        Assert.Equal(2, Get<cakeslice.Outline>("Patient1").color);
+        Assert.Equal(0, Get<cakeslice.Outline>("Patient2").color);
+    }
+
+    [Fact]
+    public void J5_Fire1InfectsThePatientBelow()
+    {
+        string run = Run("wait 1.7", "press Fire1", "wait 0.02");
+        Assert.Contains("sound Sounds/Player/Attack", run);
+        Assert.True(GameObject.Find("Poop(Clone)"));
+        Assert.True(GameObject.Find("Patient1/KillCam"));
+        Assert.Contains("killcam=True", run);
+
+        run = Run("wait 0.52");
+        Assert.False(GameObject.Find("Poop(Clone)"));
+        Assert.Contains("sound Sounds/Enemies/Vomit at (10.0, 0.5, 2.0)", run);
+        Assert.Contains("patients=\"1 of 44\" notes=[Transmitted!]", run);
+        Patient patient = Get<Patient>("Patient1");
+        Assert.True(patient.animator.GetBool("IsInfected"));
+        Assert.True(patient.BloodSpatter.activeSelf);
+
+        Assert.Contains("patients=\"2 of 44\"", Run("wait 0.1", "press Fire1", "wait 0.6"));
+        Assert.Equal(1, patient.Outline.color);
+        Assert.Contains("notes=[] killcam=False", Run("wait 5"));
+    }
+
+    [Fact]
+    public void J5_SamePatientAgainCountsNothingAndTheTenthAlerts()
+    {
+        Infect(1, 9, "wait 1");
+        string run = Run("send Patient9 SetIsInfected", "wait 1");
+        Assert.DoesNotContain("Vomit", run);
+        Assert.DoesNotContain("Alert", output.ToString());
+
+        run = Run("send Patient10 SetIsInfected", "wait 1");
+        Assert.Contains("patients=\"10 of 44\"", run);
+        Assert.Contains("sound Announcer/Alert", run);
+    }
+
+    [Fact]
+    public void J6_CureCountsDownOnlyForAnInfectedPatient()
+    {
+        Infect(1, 4, "wait 1");
+        Assert.Contains("patients=\"3 of 44\"", Run("send Patient1 SetIsntInfected"));
+        Assert.Contains("patients=\"3 of 44\"", Run("send Patient5 SetIsntInfected"));
+        Patient patient = Get<Patient>("Patient1");
+        Assert.False(patient.animator.GetBool("IsInfected"));
+        Assert.False(patient.BloodSpatter.activeSelf);
+        Assert.Equal(2, patient.DefaultColor);
+
+        Run("send Patient5 SetIsInfected", "wait 1");
+        Assert.False(Program.Wards[0].CurrentGuard);
+    }
+
+    [Fact]
+    public void J13_FortyFourthPatientWins()
+    {
+        Run("wait 1.7", "press Fire1", "wait 0.6");
+        string run = Infect(2, 44, "wait 0.6");
+        Assert.Contains("sound Announcer/Win", run);
+        Assert.Contains("patients=\"44 of 44\" notes=[]", run);
+        Assert.Contains("complete=True", run);
+        Assert.Contains("bgm=[]", run);
+
+        Vector3 position = Bird.position;
+        Assert.Contains("timer=3 ", Run("wait 2"));
+        Assert.Equal(position, Bird.position);
+    }
+
+    [Fact]
+    public void J14_ReplayStartsOver()
+    {
+        Infect(1, 44, "wait 1");
+        string run = Run("click Replay", "wait 1");
+        Assert.Contains("sound Music/Menu", run);
+        Assert.Contains("patients=\"0 of 44\"", run);
+        Assert.Contains("complete=False", run);
+        Assert.False(Pause.IsPaused);
+    }
 }
