@@ -140,6 +140,107 @@ public class Jobs
     }
 
     [Fact]
+    public void J7_WardOutlinesItsPatientsAndShowsItsGuard()
+    {
+        Run("wait 1.5");
+        Assert.True(Get<cakeslice.Outline>("Patient6").enabled);
+        Assert.False(Get<cakeslice.Outline>("Patient12").enabled);
+
+        Infect(1, 5, "wait 1");
+        string run = Run("wait 6");
+        Assert.Contains("sound Music/Idle", run);
+        Assert.Contains("vision=False", run);
+        Assert.False(Program.Wards[0].CurrentGuard.activeSelf);
+        Assert.False(Get<cakeslice.Outline>("Patient6").enabled);
+
+        run = Run("axis Horizontal 1", "wait 0.6", "axis Horizontal 0", "wait 1");
+        Assert.Contains("sound Music/Attack", run);
+        Assert.Contains("sound Sounds/Enemies/Catch", run);
+        Assert.Contains("vision=True", run);
+        Assert.True(Program.Wards[0].CurrentGuard.activeSelf);
+    }
+
+    [Fact]
+    public void J8_HalfAWardInfectedBringsOneGuard()
+    {
+        Assert.DoesNotContain("Catch", Infect(1, 4, "wait 1"));
+
+        string run = Run("send Patient5 SetIsInfected", "wait 0.54");
+        Assert.Contains("sound Sounds/Enemies/Catch at (10.0, 1.0, 12.0)", run);
+        Assert.Equal(0.5f, Source("Sounds/Enemies/Catch").volume);
+        GameObject guard = Program.Wards[0].CurrentGuard;
+        Assert.Equal("Guard(Clone)", guard.name);
+        Assert.Contains("vision=True", run);
+        Assert.DoesNotContain("Music/Attack", run);
+
+        Assert.Contains("sound Music/Attack", Run("wait 0.5"));
+        Infect(6, 8, "wait 1");
+        Assert.Same(guard, Program.Wards[0].CurrentGuard);
+    }
+
+    [Fact]
+    public void J9_GuardRoamsChasesAndAttacks()
+    {
+        Infect(34, 38);
+        Infect(1, 5, "wait 3", "axis Horizontal 0.5");
+        Vector3 spawn = Program.Wards[3].transform.position, roaming = Program.Wards[3].CurrentGuard.transform.position;
+        Assert.InRange(Vector3.Distance(spawn, roaming), 0.1f, 20);
+        Assert.InRange(Vector3.Distance(Bird.position, Program.Wards[0].CurrentGuard.transform.position), 0, 10);
+
+        string run = WaitFor("Barrel Roll!");
+        Assert.Contains("notes=[Barrel Roll!]", run);
+        Assert.DoesNotContain("Too Slow", run);
+
+        run = WaitFor("Too Slow");
+        Assert.Contains("sound Sounds/Player/GetHit", run);
+        Assert.Contains("notes=[Too Slow]", run);
+        Assert.Contains("post=Hit", run);
+        Assert.Contains(GameObject.FindGameObjectsWithTag("Window"), w => Vector3.Distance(w.transform.position, Bird.position) < 3);
+        Assert.Contains("post=Normal", Run("wait 4"));
+    }
+
+    [Fact]
+    public void J10_EvadeCancelsTheAttackAndRollsTheModel()
+    {
+        Infect(1, 5, "wait 3", "axis Horizontal 0.5");
+        WaitFor("Barrel Roll!");
+        Assert.Contains("sound Sounds/Player/Laugh", Run("press Fire2", "wait 0.02"));
+        float heading = Bird.eulerAngles.y;
+
+        Run("wait 0.2");
+        Assert.InRange(Bird.GetChild(0).localEulerAngles.z, 100, 200);
+        Assert.Equal(heading, Bird.eulerAngles.y);
+        Run("wait 0.4");
+        Assert.Equal(0, Bird.GetChild(0).localEulerAngles.z);
+
+        string run = Run("wait 3");
+        Assert.DoesNotContain("Too Slow", run);
+        Assert.DoesNotContain("GetHit", run);
+    }
+
+    [Fact]
+    public void J11_HitGuardDiesAndResurrectsAtItsSpawnPoint()
+    {
+        Infect(1, 5, "wait 1.5");
+        Assert.Contains("hp=0 shown=False", Run("send Guard(Clone) GetHit 1"));
+        Assert.False(Get<CharacterController>("Guard(Clone)").enabled);
+
+        Assert.Contains("hp=1 shown=True", Run("wait 5.02"));
+        Assert.True(Get<Enemy>("Guard(Clone)").enabled);
+        Assert.InRange(Vector3.Distance(Program.Wards[0].transform.position, Program.Wards[0].CurrentGuard.transform.position), 0, 0.2f);
+    }
+
+    [Fact]
+    public void J12_AnnouncerAsksTheWayOnlyTheFirstTime()
+    {
+        Assert.Contains("sound Announcer/DoYouKnow", Run("wait 10.5"));
+
+        Run("axis Horizontal 1", "wait 0.6", "axis Horizontal 0", "wait 1.5");
+        Assert.InRange(Bird.position.z, 25, 29);
+        Assert.Single(played, s => s.clip.name == "Announcer/DoYouKnow");
+    }
+
+    [Fact]
     public void J13_FortyFourthPatientWins()
     {
         Run("wait 1.7", "press Fire1", "wait 0.6");
