@@ -19,6 +19,8 @@ public class SoundManager : MonoBehaviour
 		instance = this;
 		SFX = new RandomPitchSoundChannel(this, SFXMixerGroup, new Vector2(0.9f, 1.3f));
 		BGM = new SoundChannel(this, BGMMixerGroup);
+		UI = new SoundChannel(this, UIMixerGroup);
+		Ann = new SoundChannel(this, AnnMixerGroup);
 	}
 
 	public AudioSource GetAvailableAudioSource()

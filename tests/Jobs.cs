@@ -265,4 +265,35 @@ public class Jobs
         Assert.Contains("complete=False", run);
         Assert.False(Pause.IsPaused);
     }
+
+    [Fact]
+    public void J15_PlaySoundPlaysOnEachChannel()
+    {
+        string run = Run("wait 0.2", "send PlayBGM DoPlaySound 1", "send PlaySFX DoPlaySound 8", "send PlayAnnouncer DoPlaySound 3", "send PlayUI DoPlaySound 9");
+        Assert.Contains("bgm=[Music/Menu 0.90, Music/Idle 0.10]", run);
+        Assert.Contains("sound Sounds/Player/Laugh at (0.0, 0.0, -20.0)", run);
+        Assert.InRange(Source("Sounds/Player/Laugh").pitch, 0.9f, 1.3f);
+        Assert.Contains("sound Announcer/Alert at (0.0, 0.0, 0.0)", run);
+        Assert.Same(SoundManager.instance.AnnMixerGroup, Source("Announcer/Alert").outputAudioMixerGroup);
+        Assert.Contains("sound Sounds/Player/Attack at (0.0, 0.0, 0.0)", run);
+        Assert.Same(SoundManager.instance.UIMixerGroup, Source("Sounds/Player/Attack").outputAudioMixerGroup);
+    }
+
+    [Fact]
+    public void J16_ClipsAreKeptSourcesReusedAndAMissingClipThrows()
+    {
+        Run("wait 0.2", "send PlaySFX DoPlaySound 8", "send PlayUI DoPlaySound 9", "wait 0.5", "send PlaySFX DoPlaySound 8");
+        AudioSource first = played[0], second = played[2];
+        Assert.Same(first.clip, second.clip);
+        Assert.NotSame(first, second);
+        int sources = SoundManager.instance.GetComponents<AudioSource>().Length;
+
+        Run("wait 0.6", "send PlayUI DoPlaySound 9");
+        Assert.False(first.gameObject);
+        Assert.True(second.gameObject);
+        Assert.Equal(sources, SoundManager.instance.GetComponents<AudioSource>().Length);
+
+        Assert.Contains("NullReferenceException: Nope does not exists!", Run("send SoundManager GetClipFromPath Nope"));
+        Assert.Contains("timer=2", Run("wait 1"));
+    }
 }
