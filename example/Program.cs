@@ -12,7 +12,7 @@ using UnityStandardAssets.Utility;
 
 public static class Program
 {
-    public static readonly string[] Clips = { "Music/Menu", "Music/Idle", "Music/Attack", "Announcer/Alert", "Announcer/Win", "Announcer/DoYouKnow",
+    static readonly string[] Clips = { "Music/Menu", "Music/Idle", "Music/Attack", "Announcer/Alert", "Announcer/Win", "Announcer/DoYouKnow",
         "Sounds/Enemies/Catch", "Sounds/Enemies/Vomit", "Sounds/Player/Laugh", "Sounds/Player/Attack", "Sounds/Player/GetHit" };
 
     public static List<NPCSpawner> Wards;
