@@ -58,10 +58,10 @@ namespace UnityEngine
         {
             hitInfo = new RaycastHit { distance = maxDistance };
             direction = direction / direction.magnitude;
-            foreach (Collider c in Host.objects.Where(o => o.activeInHierarchy && (layerMask >> o.layer & 1) != 0).SelectMany(o => o.GetComponents<Collider>()))
+            foreach (Collider c in Host.Live<Collider>().Where(c => (layerMask >> c.gameObject.layer & 1) != 0))
             {
                 float d = c.Enter(origin, direction);
-                if (c.enabled && d <= hitInfo.distance)
+                if (d <= hitInfo.distance)
                     hitInfo = new RaycastHit { transform = c.transform, point = origin + direction * d, distance = d };
             }
             return hitInfo.transform;

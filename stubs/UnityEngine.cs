@@ -265,7 +265,7 @@ namespace UnityEngine
             fresh.ForEach(b => Call(b, "Start"));
         }
 
-        static List<T> Live<T>() where T : Behaviour =>
+        internal static List<T> Live<T>() where T : Behaviour =>
             objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).Where(c => c.enabled).ToList();
 
         static void Each(string methodName)
