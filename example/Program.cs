@@ -144,7 +144,9 @@ public static class Program
         for (int w = 0; w < 4; w++)
         {
             float x = 10 + w * 10;
-            Make("Window" + (w + 1), new Vector3(x, 3, -4)).tag = "Window";
+            GameObject window = Make("Window" + (w + 1), new Vector3(x, 3, -4));
+            window.tag = "Window";
+            window.transform.eulerAngles = new Vector3(0, 90, 0);
             GameObject ward = Make("Ward" + (w + 1), new Vector3(x, 1, 12));
             Box<Collider>(ward, new Vector3(8, 4, 24), true);
             NPCSpawner spawner = ward.AddComponent<NPCSpawner>();

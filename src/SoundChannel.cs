@@ -76,11 +76,12 @@ public class SoundChannel
             parent.StopAllCoroutines();
         }
 
-        isCurrentlyFading = true;
+        isCurrentlyFading = lastRequestedSource;
         fadeOutSource = lastRequestedSource;
         Play(audioClipPath, position, isLooping);
-        lastRequestedSource.volume = 0;
-        parent.StartCoroutine(Fade(delay));
+        lastRequestedSource.volume = isCurrentlyFading ? 0 : 1;
+        if (isCurrentlyFading)
+            parent.StartCoroutine(Fade(delay));
     }
 
     public IEnumerator Fade(float delay)

@@ -141,7 +141,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(Host.Call(this, methodName) as IEnumerator, methodName);
+        public Coroutine StartCoroutine(string methodName, object value = null) => StartCoroutine(Host.Call(this, methodName, value) as IEnumerator, methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine, string name = null)
         {

@@ -58,6 +58,9 @@ public class Jobs
         Assert.Contains("bgm=[Music/Idle 1.00]", Run("wait 1"));
         Assert.True(Source("Music/Idle").loop);
         Assert.False(SoundManager.instance.GetComponent<AudioSource>().isPlaying);
+
+        SoundManager.UI.FadeInto("Music/Attack");
+        Assert.Equal(1, Source("Music/Attack").volume);
     }
 
     [Fact]
@@ -82,6 +85,8 @@ public class Jobs
     public void J4_PatientBelowIsAimedUntilTheSeagullMovesOn()
     {
         Run("wait 1.7");
+        Assert.Equal(0, Get<cakeslice.Outline>("Patient1").color);
+        Run("axis Horizontal 1", "wait 1.2", "axis Horizontal 0");
         Assert.Equal(0, Get<cakeslice.Outline>("Patient1").color);
 
         Run("wait 0.6");
@@ -109,6 +114,10 @@ public class Jobs
         Assert.Contains("patients=\"2 of 44\"", Run("wait 0.1", "press Fire1", "wait 0.6"));
         Assert.Equal(1, patient.Outline.color);
         Assert.Contains("notes=[] killcam=False", Run("wait 5"));
+
+        Notifications.Show2("Transmitted!");
+        Notifications.Show("Too Slow");
+        Assert.Contains("notes=[]", Run("wait 2.02"));
     }
 
     [Fact]
@@ -197,6 +206,9 @@ public class Jobs
         Assert.Contains("post=Hit", run);
         Assert.Contains(GameObject.FindGameObjectsWithTag("Window"), w => Vector3.Distance(w.transform.position, Bird.position) < 3);
         Assert.Contains("post=Normal", Run("wait 4"));
+
+        Run("axis Horizontal 0", "send Seagull Respawn", "wait 0.02");
+        Assert.Equal(0, Bird.eulerAngles.y, 1);
     }
 
     [Fact]

@@ -66,7 +66,10 @@ public class Seagull : MonoBehaviour
                 }
             }
             else if (lastPatient)
+            {
                 lastPatient.Outline.color = lastPatient.DefaultColor;
+                lastPatient = null;
+            }
 
             if (Physics.Raycast(transform.position, transform.up * -1, out hit, 100f, movableMask))
             {
@@ -143,6 +146,7 @@ public class Seagull : MonoBehaviour
         transform.position = pos;
         transform.rotation = rot;
         transform.localEulerAngles = new Vector3(0, rot.eulerAngles.y - 90, 0);
+        this.rot = transform.localEulerAngles.y;
 
         if (gotHit)
         {

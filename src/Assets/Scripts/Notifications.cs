@@ -19,10 +19,10 @@ public class Notifications : MonoBehaviour
         {
             instance.notificationText = instance.GetComponent<Text>();
         }
-        instance.StopAllCoroutines();
+        instance.StopCoroutine("HideInSeconds");
         instance.notificationText.text = text;
         instance.notificationText.gameObject.SetActive(true);
-        instance.StartCoroutine(instance.HideInSeconds(2f));
+        instance.StartCoroutine("HideInSeconds", 2f);
 
         
     }
@@ -33,10 +33,10 @@ public class Notifications : MonoBehaviour
         {
             instance.notificationText2 = instance.GetComponent<Text>();
         }
-        instance.StopAllCoroutines();
+        instance.StopCoroutine("HideInSeconds2");
         instance.notificationText2.text = text;
         instance.notificationText2.gameObject.SetActive(true);
-        instance.StartCoroutine(instance.HideInSeconds2(2f));
+        instance.StartCoroutine("HideInSeconds2", 2f);
     }
 
 
