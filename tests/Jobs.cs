@@ -40,7 +40,7 @@ public class Jobs
     AudioSource Source(string clip) => played.Last(s => s.clip.name == clip);
 
     [Fact]
-    public void J1_StartAwakensThenStartsSceneFirst()
+    public void StartAwakensThenStartsSceneFirst()
     {
         Assert.Contains("timer=1 patients=\"0 of 44\"", Run("wait 1"));
         Assert.StartsWith("sound Music/Menu at (0.0, 0.0, 0.0)", output.ToString());
@@ -49,7 +49,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J2_PlayFadesMenuIntoLoopingIdle()
+    public void PlayFadesMenuIntoLoopingIdle()
     {
         string run = Run("wait 1", "click StartGame", "wait 0.5");
         Assert.Contains("sound Music/Idle", run);
@@ -64,7 +64,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J3_SeagullSettlesAboveTheFloorTurnsAndTiltsItsCamera()
+    public void SeagullSettlesAboveTheFloorTurnsAndTiltsItsCamera()
     {
         Run("wait 3");
         Assert.InRange(Bird.position.y, 1.09f, 1.12f);
@@ -82,7 +82,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J4_PatientBelowIsAimedUntilTheSeagullMovesOn()
+    public void PatientBelowIsAimedUntilTheSeagullMovesOn()
     {
         Run("wait 1.7");
         Assert.Equal(0, Get<cakeslice.Outline>("Patient1").color);
@@ -95,7 +95,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J5_Fire1InfectsThePatientBelow()
+    public void Fire1InfectsThePatientBelow()
     {
         string run = Run("wait 1.7", "press Fire1", "wait 0.02");
         Assert.Contains("sound Sounds/Player/Attack", run);
@@ -121,7 +121,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J5_SamePatientAgainCountsNothingAndTheTenthAlerts()
+    public void SamePatientAgainCountsNothingAndTheTenthAlerts()
     {
         Infect(1, 9, "wait 1");
         string run = Run("send Patient9 SetIsInfected", "wait 1");
@@ -134,7 +134,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J6_CureCountsDownOnlyForAnInfectedPatient()
+    public void CureCountsDownOnlyForAnInfectedPatient()
     {
         Infect(1, 4, "wait 1");
         Assert.Contains("patients=\"3 of 44\"", Run("send Patient1 SetIsntInfected"));
@@ -149,7 +149,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J7_WardOutlinesItsPatientsAndShowsItsGuard()
+    public void WardOutlinesItsPatientsAndShowsItsGuard()
     {
         Run("wait 1.5");
         Assert.True(Get<cakeslice.Outline>("Patient6").enabled);
@@ -170,7 +170,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J8_HalfAWardInfectedBringsOneGuard()
+    public void HalfAWardInfectedBringsOneGuard()
     {
         Assert.DoesNotContain("Catch", Infect(1, 4, "wait 1"));
 
@@ -188,7 +188,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J9_GuardRoamsChasesAndAttacks()
+    public void GuardRoamsChasesAndAttacks()
     {
         Infect(34, 38);
         Infect(1, 5, "wait 3", "axis Horizontal 0.5");
@@ -212,7 +212,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J10_EvadeCancelsTheAttackAndRollsTheModel()
+    public void EvadeCancelsTheAttackAndRollsTheModel()
     {
         Infect(1, 5, "wait 3", "axis Horizontal 0.5");
         WaitFor("Barrel Roll!");
@@ -231,7 +231,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J11_HitGuardDiesAndResurrectsAtItsSpawnPoint()
+    public void HitGuardDiesAndResurrectsAtItsSpawnPoint()
     {
         Infect(1, 5, "wait 1.5");
         Assert.Contains("hp=0 shown=False", Run("send Guard(Clone) GetHit 1"));
@@ -243,7 +243,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J12_AnnouncerAsksTheWayOnlyTheFirstTime()
+    public void AnnouncerAsksTheWayOnlyTheFirstTime()
     {
         Assert.Contains("sound Announcer/DoYouKnow", Run("wait 10.5"));
 
@@ -253,7 +253,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J13_FortyFourthPatientWins()
+    public void FortyFourthPatientWins()
     {
         Run("wait 1.7", "press Fire1", "wait 0.6");
         string run = Infect(2, 44, "wait 0.6");
@@ -268,7 +268,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J14_ReplayStartsOver()
+    public void ReplayStartsOver()
     {
         Infect(1, 44, "wait 1");
         string run = Run("click Replay", "wait 1");
@@ -279,7 +279,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J15_PlaySoundPlaysOnEachChannel()
+    public void PlaySoundPlaysOnEachChannel()
     {
         string run = Run("wait 0.2", "send PlayBGM DoPlaySound 1", "send PlaySFX DoPlaySound 8", "send PlayAnnouncer DoPlaySound 3", "send PlayUI DoPlaySound 9");
         Assert.Contains("bgm=[Music/Menu 0.90, Music/Idle 0.10]", run);
@@ -292,7 +292,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J16_ClipsAreKeptSourcesReusedAndAMissingClipThrows()
+    public void ClipsAreKeptSourcesReusedAndAMissingClipThrows()
     {
         Run("wait 0.2", "send PlaySFX DoPlaySound 8", "send PlayUI DoPlaySound 9", "wait 0.5", "send PlaySFX DoPlaySound 8");
         AudioSource first = played[0], second = played[2];
