@@ -142,11 +142,11 @@ public class Seagull : MonoBehaviour
         {
             SoundManager.SFX.Play("Sounds/Player/GetHit", transform.position);
         }
-        GameManager.RandomPosition(out var pos, out var rot);
+        GameManager.RandomPosition(out var pos, out var rotation);
         transform.position = pos;
-        transform.rotation = rot;
-        transform.localEulerAngles = new Vector3(0, rot.eulerAngles.y - 90, 0);
-        this.rot = transform.localEulerAngles.y;
+        transform.rotation = rotation;
+        transform.localEulerAngles = new Vector3(0, rotation.eulerAngles.y - 90, 0);
+        rot = transform.localEulerAngles.y;
 
         if (gotHit)
         {
